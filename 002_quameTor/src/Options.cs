@@ -440,12 +440,13 @@ namespace quameTor
                      cf1.WriteSetting("SyncHours", "24");
                 }
 
-                //configfile management
-                ConfigFile cf2 = new ConfigFile(ConfigFile.enumSections.appdata, "dorvedorTime.xml", true);
-                txtNextUpdate.Text = cf2.ReadSetting("NextSyncTime").ToString();
                 // The value must lie between 1 and 8760, the spinner's Minimum and Maximum.
                 // Outside that range this assignment throws and the general catch stops timer1.
                 numericUpDown1.Value = hrs;
+
+                //configfile management
+                ConfigFile cf2 = new ConfigFile(ConfigFile.enumSections.appdata, "dorvedorTime.xml", true);
+                txtNextUpdate.Text = cf2.ReadSetting("NextSyncTime").ToString();
                 txtLastUpdate.Text = cf2.ReadSetting("LastSyncTime").ToString();
                 // The suffix is added here, after the stored value; the last update time is local
                 // and gets none.
