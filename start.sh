@@ -1,12 +1,18 @@
 #!/bin/bash
-# Starts the tray program on this machine: builds it, then runs quameTor.exe with the event log
-# in files under eventlog/ beside it (under xvfb-run when there is no display).
+# Starts the tray program on this machine: builds it, starts the stand-ins from stubs/ in the
+# background and points the settings at them, then runs quameTor.exe with the event log in files
+# under eventlog/ beside it (under xvfb-run when there is no display).
 set -e
 cd "$(dirname "$0")"
+STUBS=$PWD/stubs
 dotnet build 002_quameTor/quameTor.csproj
 cd 002_quameTor/bin/Debug/net48
 export MONO_EVENTLOG_TYPE=local:$PWD/eventlog
+trap 'kill $(jobs -p) 2>/dev/null' EXIT
+python3 "$STUBS/daytime.py" &
+printf '<settings>\n\t<ServerCount>1</ServerCount>\n\t<Server01>localhost</Server01>\n</settings>\n' > ServerList.xml
 if [ -z "$DISPLAY" ]; then
-	exec xvfb-run -a mono quameTor.exe
+	xvfb-run -a mono quameTor.exe
+else
+	mono quameTor.exe
 fi
-exec mono quameTor.exe
