@@ -10,6 +10,8 @@ cd 002_quameTor/bin/Debug/net48
 export MONO_EVENTLOG_TYPE=local:$PWD/eventlog
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 python3 "$STUBS/daytime.py" &
+python3 "$STUBS/reportservice.py" 8731 "$PWD/reports.log" &
+sed -i 's|<add key="ReportErrorsUrl" value="[^"]*"|<add key="ReportErrorsUrl" value="http://localhost:8731/reporterror.asmx"|' dorvedorTime.exe.config
 printf '<settings>\n\t<ServerCount>1</ServerCount>\n\t<Server01>localhost</Server01>\n</settings>\n' > ServerList.xml
 if [ -z "$DISPLAY" ]; then
 	xvfb-run -a mono quameTor.exe

@@ -14,6 +14,10 @@ namespace dralaLio.ReportErrors {
         
         public ReportError() {
             this.Url = "https://reports.example/webservices/reporterrors/reporterror.asmx";
+            string strUrl = SharedState.AppConfig.ReadSetting("ReportErrorsUrl");
+            if (strUrl.Length > 0) {
+                this.Url = strUrl;
+            }
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("https://reports.example/WebServices/ReportErrors/ReportSystemException", RequestNamespace="https://reports.example/WebServices/ReportErrors/", ResponseNamespace="https://reports.example/WebServices/ReportErrors/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

@@ -17,9 +17,14 @@ namespace quameTor.ReportErrors {
     public class ReportError : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public ReportError() {
-            // Every new instance posts to this fixed endpoint. Setting Url after construction
-            // redirects only that instance.
+            // Every new instance posts to this endpoint, or to ReportErrorsUrl in
+            // dorvedorTime.exe.config when it is set. Setting Url after construction redirects
+            // only that instance.
             this.Url = "https://reports.example/webservices/reporterrors/reporterror.asmx";
+            string strUrl = AppUtilities.SystemConfig.ReadSetting("ReportErrorsUrl");
+            if (strUrl.Length > 0) {
+                this.Url = strUrl;
+            }
         }
         
         /// <summary>
