@@ -43,6 +43,8 @@ namespace quameTor
 		{
 			if( disposing )
 			{
+				// Mono's NotifyIcon does not join components; left to its finalizer it hangs or fails at exit.
+				notifyIcon1.Dispose();
 				if(components != null)
 				{
 					components.Dispose();
