@@ -25,7 +25,17 @@ namespace tests
 			Assert.Equal("[1.0] 1.0.0.0", objReport["strVersion"]);
 			Assert.Contains("Connection refused", objReport["strErrorMsg"]);
 			Assert.EndsWith("[localhost]. InnerException()", objReport["strErrorMsg"]);
-			Assert.Equal("dralaLio.TimeSync", objReport["strStackTrace"]);
+			Assert.Contains("at dralaLio.TimeSync.SynchronizeClock", objReport["strStackTrace"]);
+		}
+
+		[Fact]
+		public void UnsentReportDoesNotStopTheSynchronization()
+		{
+			StandIns.StartReportService();
+			StandIns.Stop("reportservice.py", 8731);
+			StandIns.UseServers("<ServerCount>1</ServerCount><Server01>nosuchhost.invalid</Server01>");
+
+			Assert.Null(Record.Exception(() => new dralaLio.TimeSync("en-us").SynchronizeClock()));
 		}
 	}
 }

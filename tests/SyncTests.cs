@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Galsalia.Configuration;
 using quameTor;
@@ -44,6 +48,40 @@ namespace tests
 			new dralaLio.TimeSync("en-us").SynchronizeClock();
 			Assert.Equal("(No time server is named by the key 'Server01')", Results.ReadSetting("NextSyncTime"));
 			Assert.Equal("", Results.ReadSetting("SystemTimeBeforeUpdate"));
+		}
+
+		[Fact]
+		public void UnhealthyServerIsAskedElevenTimesThenTheFailureIsSaved()
+		{
+			StandIns.Stop("daytime.py", 13);
+			StandIns.UseServers("<ServerCount>1</ServerCount><Server01>localhost</Server01>");
+			dralaLio.SharedState.intRetryCount = 0;
+			TcpListener objServer = new TcpListener(IPAddress.Loopback, 13);
+			objServer.Start();
+			int intAnswers = 0;
+			Task objServing = Task.Run(() =>
+			{
+				// health 1 at place 30: the server is not healthy
+				byte[] arrAnswer = Encoding.ASCII.GetBytes("\n61387 26-12-13 22:00:00 00 0 1   0.0 UTC(NIST) * \n");
+				while(true)
+				{
+					using(TcpClient objClient = objServer.AcceptTcpClient())
+					{
+						intAnswers++;
+						objClient.GetStream().Write(arrAnswer, 0, arrAnswer.Length);
+					}
+				}
+			});
+			try
+			{
+				Assert.True(Task.Run(() => new dralaLio.TimeSync("en-us").SynchronizeClock()).Wait(20000));
+				Assert.Equal(11, intAnswers);
+				Assert.Equal("(Synchronization failed)", Results.ReadSetting("NextSyncTime"));
+			}
+			finally
+			{
+				objServer.Stop();
+			}
 		}
 	}
 }

@@ -72,12 +72,19 @@ namespace dralaLio
 		}
 		internal static void ReportError(string Error, string InnerException, string StackTrace)
 		{
-			dralaLio.ReportErrors.ReportError objReportError = new dralaLio.ReportErrors.ReportError();
-			objReportError.ReportSystemException(Password, 
-				"dralaLio [" + SharedState.GetLanguage() + "]",
-				SharedState.GetVersionInfo(), 
-				Error + ". InnerException(" + InnerException + ")", 
-				StackTrace);
+			try
+			{
+				dralaLio.ReportErrors.ReportError objReportError = new dralaLio.ReportErrors.ReportError();
+				objReportError.ReportSystemException(Password, 
+					"dralaLio [" + SharedState.GetLanguage() + "]",
+					SharedState.GetVersionInfo(), 
+					Error + ". InnerException(" + InnerException + ")", 
+					StackTrace);
+			}
+			catch
+			{
+				//Sin conexion el reporte se pierde; el error ya esta en el registro de eventos
+			}
 		}
 		internal static string GetSystemDrive()
 		{

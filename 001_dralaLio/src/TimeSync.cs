@@ -65,8 +65,11 @@ namespace dralaLio
 				st.wSecond = (ushort)Convert.ToInt16(dteNISTTime.Second);
 				st.wMilliseconds = (ushort)Convert.ToInt16(dteNISTTime.Millisecond);
 
-				//do the set
-				SetSystemTime(ref st);
+				//do the set; devuelve 0 cuando el proceso no tiene el privilegio de cambiar la hora
+				if(SetSystemTime(ref st) == 0)
+				{
+					throw new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error());
+				}
 			}
 			catch
 			{
@@ -114,7 +117,7 @@ namespace dralaLio
 				}
 
 				//return the complete next time syncronization
-				return new System.DateTime(intYear, intMonth, intDay, intHour, intMinute, intSecond);
+				return new System.DateTime(intYear, intMonth, intDay, intHour, intMinute, intSecond, DateTimeKind.Utc);
 			}
 			catch
 			{
@@ -174,7 +177,16 @@ namespace dralaLio
 					//Chequeamos si tenemos datos in el DateTime
 					if(SharedState.dteSystemTimeAfterUpdate==DateTime.MinValue) 
 					{
-						continue;
+						//Reintentamos con otro servidor, hasta 10 veces
+						if(++SharedState.intRetryCount<=10)
+						{
+							continue;
+						}
+						SharedState.eventLog.WriteEntry(SharedState.glob.GetCultureString("TimeSync.SyncronizeClock.Error08"),
+							EventLogEntryType.Error,203);
+						SharedState.TimeSettings.WriteSetting("NextSyncTime","(" + SharedState.glob.GetCultureString("TimeSync.SyncronizeClock.Error09") + ")");
+						SharedState.intRetryCount=0;
+						break;
 					}
 					//Fijamos la hora.
 					SetTime(SharedState.dteSystemTimeAfterUpdate);
@@ -248,7 +260,7 @@ namespace dralaLio
 						SharedState.eventLog.WriteEntry(SharedState.glob.GetCultureString("TimeSync.SyncronizeClock.Error08"),
 							EventLogEntryType.Error,203);
 						SharedState.TimeSettings.WriteSetting("NextSyncTime","(" + SharedState.glob.GetCultureString("TimeSync.SyncronizeClock.Error09") + ")");
-						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ToString());
+						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ex.StackTrace);
 						SharedState.intRetryCount=0;
 						break;
 					}
@@ -261,7 +273,7 @@ namespace dralaLio
 							" (" + strServerName + "). ";
 						SharedState.eventLog.WriteEntry(strMessage + ex.Message.ToString() + ".",
 							EventLogEntryType.Warning,202);
-						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ToString()); 
+						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ex.StackTrace); 
 						continue;
 					}
 					else if(ex.ToString().IndexOf("The requested name is valid and was found in the database, but it does not have the correct associated data being resolved for")!=-1)
@@ -270,7 +282,7 @@ namespace dralaLio
 							" (" + strServerName + "). ";
 						SharedState.eventLog.WriteEntry(strMessage + ex.Message.ToString() + ".",
 							EventLogEntryType.Warning,201);
-						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ToString());
+						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ex.StackTrace);
 						continue;
 					}
 					else if(ex.ToString().IndexOf("The requested name is valid, but no data of the requested type was found")!=-1)
@@ -279,7 +291,7 @@ namespace dralaLio
 							" (" + strServerName + "). ";
 						SharedState.eventLog.WriteEntry(strMessage + ex.Message.ToString() + ".",
 							EventLogEntryType.Warning,200);
-						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ToString());
+						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ex.StackTrace);
 						continue;
 					}
 					//Servidor de Timpo bloqueado
@@ -289,7 +301,7 @@ namespace dralaLio
 							" (" + strServerName + "). ";
 						SharedState.eventLog.WriteEntry(strMessage + ex.Message.ToString() + ".",
 							EventLogEntryType.Error,199);
-						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ToString());
+						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ex.StackTrace);
 						SharedState.TimeSettings.WriteSetting("NextSyncTime","(" + SharedState.glob.GetCultureString("TimeSync.SyncronizeClock.Error09") + ")");
 						break;
 					}
@@ -298,7 +310,7 @@ namespace dralaLio
 						strMessage = SharedState.glob.GetCultureString("TimeSync.SyncronizeClock.Error11") + 
 							" (" + strServerName + "). ";
 						SharedState.eventLog.WriteEntry(strMessage + ex.Message.ToString() + ".", EventLogEntryType.Error,150);
-						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ToString()); 
+						SharedState.ReportError(ex.ToString() + " [" + strServerName + "]",strInnerException, ex.StackTrace); 
 					}					
 				}
 				finally
