@@ -15,7 +15,7 @@ namespace System.ServiceProcess
 		Running = 4
 	}
 
-	public class ServiceController
+	public class ServiceController : ComponentModel.Component
 	{
 		private string strName;
 
@@ -42,6 +42,19 @@ namespace System.ServiceProcess
 		{
 			Process.Start(new ProcessStartInfo("mono-service", "-d:\"" + AppDomain.CurrentDomain.BaseDirectory + "\" -l:\"" +
 				GetPath(".lock") + "\" \"" + GetPath(".exe") + "\"") { UseShellExecute = false }).WaitForExit();
+		}
+		/// <summary>
+		/// Polls Status until it is Desired; TimeoutException when Timeout passes first.
+		/// </summary>
+		public void WaitForStatus(ServiceControllerStatus Desired, TimeSpan Timeout)
+		{
+			for(DateTime dteEnd = DateTime.Now + Timeout; Status != Desired; Threading.Thread.Sleep(250))
+			{
+				if(DateTime.Now > dteEnd)
+				{
+					throw new TimeoutException();
+				}
+			}
 		}
 		public void Stop()
 		{

@@ -51,7 +51,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void UnhealthyServerIsAskedElevenTimesThenTheFailureIsSaved()
+		public async Task UnhealthyServerIsAskedElevenTimesThenTheFailureIsSaved()
 		{
 			StandIns.Stop("daytime.py", 13);
 			StandIns.UseServers("<ServerCount>1</ServerCount><Server01>localhost</Server01>");
@@ -74,7 +74,8 @@ namespace tests
 			});
 			try
 			{
-				Assert.True(Task.Run(() => new dralaLio.TimeSync("en-us").SynchronizeClock()).Wait(20000));
+				Task objSync = Task.Run(() => new dralaLio.TimeSync("en-us").SynchronizeClock());
+				Assert.Same(objSync, await Task.WhenAny(objSync, Task.Delay(20000)));
 				Assert.Equal(11, intAnswers);
 				Assert.Equal("(Synchronization failed)", Results.ReadSetting("NextSyncTime"));
 			}

@@ -49,13 +49,14 @@ namespace quameTor
 
 		/// <summary>
 		/// The dialog is shown first, then the event log entry, then the remote report. A failure
-		/// in either of the last two reaches the caller after the user has already seen the dialog.
+		/// to write the event log reaches the caller after the user has already seen the dialog; a
+		/// report that cannot be sent is dropped.
 		/// </summary>
 		internal static void DisplayError(System.Exception ex)
 		{
 			MessageBox.Show(ex.Message.ToString(), glob.GetCultureString("MessageBox.Title.Error"),
 							MessageBoxButtons.OK, MessageBoxIcon.Error);
-			EventLog appLog = new EventLog("Application",
+			using EventLog appLog = new EventLog("Application",
 				".",
 				"dorvedorTime");
 			appLog.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error, 108);
@@ -69,7 +70,7 @@ namespace quameTor
 		{
 			MessageBox.Show(ErrorMessage, glob.GetCultureString("MessageBox.Title.Error"),
 							MessageBoxButtons.OK, MessageBoxIcon.Error);
-			EventLog appLog = new EventLog("Application",
+			using EventLog appLog = new EventLog("Application",
 				".",
 				"dorvedorTime");
 			appLog.WriteEntry(ErrorMessage, EventLogEntryType.Error, 108);
@@ -77,14 +78,22 @@ namespace quameTor
 
 		internal static void ReportError(System.Exception ex)
 		{
-			// The report is built under en-us. The language from settings is reapplied afterwards.
+			// The report is built under en-us. The language from settings is reapplied afterwards,
+			// also when the report cannot be sent.
 			System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-us");
 
-			string strError = ex.ToString();
-			if (ex.InnerException != null)
-				strError += " InnerException(" + ex.InnerException.ToString() + ") ";
-			ReportError reportError = new ReportError();
-			reportError.ReportSystemException(AppUtilities.Password, "quameTor", GetVersionInfo(), strError, ex.StackTrace.ToString());
+			try
+			{
+				string strError = ex.ToString();
+				if (ex.InnerException != null)
+					strError += " InnerException(" + ex.InnerException.ToString() + ") ";
+				ReportError reportError = new ReportError();
+				reportError.ReportSystemException(AppUtilities.Password, "quameTor", GetVersionInfo(), strError, ex.StackTrace.ToString());
+			}
+			catch
+			{
+				// Without a connection the report is lost; the error is already in the event log.
+			}
 
 			System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo(GetLanguage());
 		}

@@ -368,6 +368,7 @@ namespace quameTor
                 {
                     components.Dispose();
                 }
+                timer3.Dispose();
             }
             base.Dispose( disposing );
         }
@@ -413,7 +414,7 @@ namespace quameTor
             try
             {
                 //get service status
-                System.ServiceProcess.ServiceController sc = new  System.ServiceProcess.ServiceController("dorvedorTime");
+                using System.ServiceProcess.ServiceController sc = new  System.ServiceProcess.ServiceController("dorvedorTime");
                 // Status throws InvalidOperationException when no service of this name is
                 // installed; that case stops timer1 without a message.
                 this.Text = "dorvedorTime (" + sc.Status.ToString() + ")";
@@ -531,9 +532,9 @@ namespace quameTor
             }
             catch(Exception ex)
             {
-                // Only a missing Update.exe with live update enabled is reported; every other
-                // failure to start it is ignored.
-                if (ex.ToString().IndexOf("The system cannot find the file specified") != -1 &&
+                // Only a missing Update.exe (error 2, file not found) with live update enabled is
+                // reported; every other failure to start it is ignored.
+                if (ex is System.ComponentModel.Win32Exception && ((System.ComponentModel.Win32Exception)ex).NativeErrorCode == 2 &&
                     AppUtilities.boolLiveUpdateEnabled == true)
                 {
                     AppUtilities.DisplayError(AppUtilities.glob.GetCultureString("RunLiveUpdate.Error"));
@@ -588,7 +589,8 @@ namespace quameTor
             try
             {
                 // timer3 raises this on the UI thread through SynchronizingObject and stays
-                // enabled, so it repeats every 3000 ms; any exception from Close is ignored.
+                // enabled until this form is disposed, so it repeats every 3000 ms; any exception
+                // from Close is ignored.
                 objStatus.Close();
             }
             catch
@@ -648,7 +650,8 @@ namespace quameTor
             }
             catch(Exception ex)
             {
-                objStatus.CloseForm();
+                if (objStatus != null)
+                    objStatus.CloseForm();
                 AppUtilities.DisplayError(ex);
             }
         }

@@ -354,9 +354,9 @@ namespace quameTor
 		{
 			try
 			{
-				ServiceController c = new ServiceController("dorvedorTime");
-				// StopPending is treated like Stopped, so the service is started. Any other
-				// status, including StartPending, leads to a stop request.
+				using ServiceController c = new ServiceController("dorvedorTime");
+				// StopPending is treated like Stopped, so the service is started once it has
+				// stopped. Any other status, including StartPending, leads to a stop request.
 				if ((c.Status.Equals(ServiceControllerStatus.Stopped)) ||
 					(c.Status.Equals(ServiceControllerStatus.StopPending)))
 				{
@@ -366,6 +366,7 @@ namespace quameTor
 					// The status box closes itself after 5000 ms, whether or not the start or stop
 					// has finished by then.
 					objStatus.Show();
+					c.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
 					c.Start();
 
 				}
@@ -393,7 +394,7 @@ namespace quameTor
 			try
 			{
 				
-				ServiceController c = new ServiceController("dorvedorTime");
+				using ServiceController c = new ServiceController("dorvedorTime");
 				this.notifyIcon1.Text = "dorvedorTime (" + c.Status.ToString() + ")";
 
 				if (c.Status.ToString()=="Running")
@@ -410,7 +411,7 @@ namespace quameTor
 			}
 			catch(Exception x)
 			{
-				// Stops polling before any message box opens, so the 5000 ms tick does not stack
+				// Stops polling while a message box is open, so the 5000 ms tick does not stack
 				// up more dialogs behind it.
 				timer1.Enabled = false;
 				// A missing service is recognised only by this text inside the exception. It ends
@@ -424,6 +425,7 @@ namespace quameTor
 				else
 				{
 					AppUtilities.DisplayError(x);
+					timer1.Enabled = true;
 				}
 			}
 		}
