@@ -5,8 +5,8 @@
 set -e
 cd "$(dirname "$0")"
 STUBS=$PWD/stubs
-dotnet build 002_quameTor/quameTor.csproj
-cd 002_quameTor/bin/Debug/net48
+dotnet build quameTor/quameTor.csproj
+cd quameTor/bin/Debug/net48
 export MONO_EVENTLOG_TYPE=local:$PWD/eventlog
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 python3 "$STUBS/daytime.py" &
