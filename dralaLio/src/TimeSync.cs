@@ -327,7 +327,7 @@ namespace dralaLio
 				break;
 			}
 		}				
-		private string GetServerName(out string strServerName)
+		private string GetServerName(out string strServerKey)
 		{			
 			//Efectuar un proceso de seleccion aleatoria del servidor
 			try
@@ -345,8 +345,8 @@ namespace dralaLio
 					strRnd = "0" + strRnd;
 				};
 				//Recuperamos el servidor
-				strServerName = "Server" + strRnd;
-				return SharedState.ServerList.ReadSetting(strServerName);
+				strServerKey = "Server" + strRnd;
+				return SharedState.ServerList.ReadSetting(strServerKey);
 			}
 			catch
 			{

@@ -420,17 +420,17 @@ namespace quameTor
                 this.Text = "dorvedorTime (" + sc.Status.ToString() + ")";
 
                 //configfile management
-                ConfigFile cf1 = new ConfigFile(ConfigFile.enumSections.mmfolder, "dorvedorTime.exe.config", true);
+                ConfigFile cfgAppConfig = new ConfigFile(ConfigFile.enumSections.mmfolder, "dorvedorTime.exe.config", true);
                 // The setting must parse as a boolean; anything else raises FormatException and
                 // leaves the next-update label showing the format message.
-                AppUtilities.boolLiveUpdateEnabled = System.Convert.ToBoolean(cf1.ReadSetting("RunLiveUpdate").ToString().ToLower().Trim());
+                AppUtilities.boolLiveUpdateEnabled = System.Convert.ToBoolean(cfgAppConfig.ReadSetting("RunLiveUpdate").ToString().ToLower().Trim());
                 if (AppUtilities.boolLiveUpdateEnabled == false)
                 {
                     this.butLiveUpdate.Enabled = false;
                 }
 
                 //set sync hours
-                int hrs = System.Convert.ToInt32(cf1.ReadSetting("SyncHours").ToString());
+                int hrs = System.Convert.ToInt32(cfgAppConfig.ReadSetting("SyncHours").ToString());
 
                 //just in case its blank here
                 if (hrs < 1)
@@ -438,7 +438,7 @@ namespace quameTor
                      // Any value below 1 is replaced by 24 and written back, which keeps it within
                      // the spinner's Minimum of 1.
                      hrs = 24;
-                     cf1.WriteSetting("SyncHours", "24");
+                     cfgAppConfig.WriteSetting("SyncHours", "24");
                 }
 
                 // The value must lie between 1 and 8760, the spinner's Minimum and Maximum.
@@ -446,14 +446,14 @@ namespace quameTor
                 numericUpDown1.Value = hrs;
 
                 //configfile management
-                ConfigFile cf2 = new ConfigFile(ConfigFile.enumSections.appdata, "dorvedorTime.xml", true);
-                txtNextUpdate.Text = cf2.ReadSetting("NextSyncTime").ToString();
-                txtLastUpdate.Text = cf2.ReadSetting("LastSyncTime").ToString();
+                ConfigFile cfgTimeSettings = new ConfigFile(ConfigFile.enumSections.appdata, "dorvedorTime.xml", true);
+                txtNextUpdate.Text = cfgTimeSettings.ReadSetting("NextSyncTime").ToString();
+                txtLastUpdate.Text = cfgTimeSettings.ReadSetting("LastSyncTime").ToString();
                 // The suffix is added here, after the stored value; the last update time is local
                 // and gets none.
-                txtBeforeChange.Text = cf2.ReadSetting("SystemTimeBeforeUpdate").ToString() + " (UTC)";
-                txtAfterChange.Text = cf2.ReadSetting("SystemTimeAfterUpdate").ToString() + " (UTC)";
-                txtDateDiff.Text = cf2.ReadSetting("DateTimeDiff").ToString();
+                txtBeforeChange.Text = cfgTimeSettings.ReadSetting("SystemTimeBeforeUpdate").ToString() + " (UTC)";
+                txtAfterChange.Text = cfgTimeSettings.ReadSetting("SystemTimeAfterUpdate").ToString() + " (UTC)";
+                txtDateDiff.Text = cfgTimeSettings.ReadSetting("DateTimeDiff").ToString();
 
                 // This is reached only when every read succeeded, so the error count measures
                 // consecutive failures.

@@ -332,13 +332,13 @@ namespace quameTor
 			try
 			{
 
-				DialogResult OTResult;
-				OTResult=MessageBox.Show(AppUtilities.glob.GetCultureString("Start.mnuEndProgram_Click.Msgbox1.Msg"), 
+				DialogResult objResult;
+				objResult=MessageBox.Show(AppUtilities.glob.GetCultureString("Start.mnuEndProgram_Click.Msgbox1.Msg"), 
 					"dorvedorTime", System.Windows.Forms.MessageBoxButtons.YesNo, 
 					System.Windows.Forms.MessageBoxIcon.Question);
 				
 				// Only Yes ends the program. No keeps the tray icon running.
-				if (OTResult.ToString()=="Yes")
+				if (objResult.ToString()=="Yes")
 				{
 					Application.Exit();
 				}
