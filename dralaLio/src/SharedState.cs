@@ -104,7 +104,7 @@ namespace dralaLio
 		{
 			ConfigFile cfg = new ConfigFile(ConfigFile.enumSections.appSettings, "dorvedorTime.exe.config", true);
 			string strLanguage = cfg.ReadSetting("DefaultLanguage").ToLower();
-			if(strLanguage.Length == 0 || strLanguage.ToString()==String.Empty)
+			if(strLanguage.Length == 0 || strLanguage==String.Empty)
 			{
 				strLanguage = "en-us";
 				//Actualizamos el archivo de configuracion con el nuevo cambio

@@ -123,7 +123,7 @@ namespace quameTor
 		{
 			ConfigFile cfg = new ConfigFile(ConfigFile.enumSections.Application,"dorvedorTime.exe.config",true);
 			string strLang = cfg.ReadSetting("DefaultLanguage").ToLower();
-			if (strLang.Length == 0 || strLang.ToString() == "")
+			if (strLang.Length == 0 || strLang == "")
 			{
 				strLang = "en-us";
 				cfg.WriteSetting("DefaultLanguage", strLang);

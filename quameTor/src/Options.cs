@@ -329,7 +329,7 @@ namespace quameTor
             skinEngine1.SkinAllForm = false;
             skinEngine1.SkinFile = "C:\\Program Files\\Sunisoft\\IrisSkin\\Skins\\galsalia.sui";
             skinEngine1.SkinStream = null;
-            ((Sunisoft.IrisSkin.SkinEngine)skinEngine1).SkinStreamMain = ((System.IO.Stream)(resources.GetObject("skinEngine1.SkinStreamMain")));
+            skinEngine1.SkinStreamMain = ((System.IO.Stream)(resources.GetObject("skinEngine1.SkinStreamMain")));
             // 
             // toolTip1
             // 
@@ -423,14 +423,14 @@ namespace quameTor
                 ConfigFile cfgAppConfig = new ConfigFile(ConfigFile.enumSections.mmfolder, "dorvedorTime.exe.config", true);
                 // The setting must parse as a boolean; anything else raises FormatException and
                 // leaves the next-update label showing the format message.
-                AppUtilities.boolLiveUpdateEnabled = System.Convert.ToBoolean(cfgAppConfig.ReadSetting("RunLiveUpdate").ToString().ToLower().Trim());
+                AppUtilities.boolLiveUpdateEnabled = System.Convert.ToBoolean(cfgAppConfig.ReadSetting("RunLiveUpdate").ToLower().Trim());
                 if (AppUtilities.boolLiveUpdateEnabled == false)
                 {
                     this.butLiveUpdate.Enabled = false;
                 }
 
                 //set sync hours
-                int hrs = System.Convert.ToInt32(cfgAppConfig.ReadSetting("SyncHours").ToString());
+                int hrs = System.Convert.ToInt32(cfgAppConfig.ReadSetting("SyncHours"));
 
                 //just in case its blank here
                 if (hrs < 1)
@@ -447,13 +447,13 @@ namespace quameTor
 
                 //configfile management
                 ConfigFile cfgTimeSettings = new ConfigFile(ConfigFile.enumSections.appdata, "dorvedorTime.xml", true);
-                txtNextUpdate.Text = cfgTimeSettings.ReadSetting("NextSyncTime").ToString();
-                txtLastUpdate.Text = cfgTimeSettings.ReadSetting("LastSyncTime").ToString();
+                txtNextUpdate.Text = cfgTimeSettings.ReadSetting("NextSyncTime");
+                txtLastUpdate.Text = cfgTimeSettings.ReadSetting("LastSyncTime");
                 // The suffix is added here, after the stored value; the last update time is local
                 // and gets none.
-                txtBeforeChange.Text = cfgTimeSettings.ReadSetting("SystemTimeBeforeUpdate").ToString() + " (UTC)";
-                txtAfterChange.Text = cfgTimeSettings.ReadSetting("SystemTimeAfterUpdate").ToString() + " (UTC)";
-                txtDateDiff.Text = cfgTimeSettings.ReadSetting("DateTimeDiff").ToString();
+                txtBeforeChange.Text = cfgTimeSettings.ReadSetting("SystemTimeBeforeUpdate") + " (UTC)";
+                txtAfterChange.Text = cfgTimeSettings.ReadSetting("SystemTimeAfterUpdate") + " (UTC)";
+                txtDateDiff.Text = cfgTimeSettings.ReadSetting("DateTimeDiff");
 
                 // This is reached only when every read succeeded, so the error count measures
                 // consecutive failures.
@@ -518,7 +518,7 @@ namespace quameTor
             try
             {
                 Galsalia.Configuration.Reflection r = new Galsalia.Configuration.Reflection();
-                string sPath = FormatString.FixPath("/", "\\", r.GetEntryAssemblyPath(), true).ToString();
+                string sPath = FormatString.FixPath("/", "\\", r.GetEntryAssemblyPath(), true);
                 System.Diagnostics.Process p = new System.Diagnostics.Process();
                 // Update.exe is expected in the folder of the entry assembly.
                 p.StartInfo.FileName = sPath + "\\Update.exe";
@@ -693,7 +693,7 @@ namespace quameTor
             try
             {
                 this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
-                string s = AppUtilities.GetLanguage();
+                AppUtilities.GetLanguage();
                 grpSyncSettings.Text = AppUtilities.glob.GetCultureString("Options.grpSyncSettings");
                 lblNextUpdate.Text = AppUtilities.glob.GetCultureString("Options.lblNextUpdate");
                 lblFrequencyTime.Text = AppUtilities.glob.GetCultureString("Options.lblFrequencyTime");

@@ -288,8 +288,7 @@ namespace quameTor
 				sb.Append(AppUtilities.glob.GetCultureString("About.String7") + Convert.ToChar(13));
 				sb.Append(Convert.ToChar(13));
 				sb.Append(AppUtilities.glob.GetCultureString("About.String8") + Convert.ToChar(13));
-				string str = sb.ToString();
-				MessageBox.Show(str, AppUtilities.glob.GetCultureString("About.Title"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+				MessageBox.Show(sb.ToString(), AppUtilities.glob.GetCultureString("About.Title"), MessageBoxButtons.OK, MessageBoxIcon.Information);
 
 			}
 			catch(Exception f)
@@ -419,7 +418,7 @@ namespace quameTor
 				if(x.ToString().IndexOf("Service dorvedorTime was not found on computer") != -1)
 				{
 
-					DialogResult objResult = MessageBox.Show(AppUtilities.glob.GetCultureString("Start.Timer1_Tick.Error1.Msg"), AppUtilities.glob.GetCultureString("Start.Timer1_Tick.Error1.Title"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					MessageBox.Show(AppUtilities.glob.GetCultureString("Start.Timer1_Tick.Error1.Msg"), AppUtilities.glob.GetCultureString("Start.Timer1_Tick.Error1.Title"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					Application.Exit();
 				}
 				else
