@@ -8,7 +8,7 @@ using Galsalia.Configuration;
 namespace dralaLio
 {
 	/// <summary>
-	/// Clase que encapsula informaci칩n sobre la aplicaci칩n.
+	/// Clase que encapsula información sobre la aplicación.
 	/// </summary>
 	internal class SharedState
 	{

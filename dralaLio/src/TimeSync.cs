@@ -166,7 +166,7 @@ namespace dralaLio
 					}					
 					GetFrequencyTime();
 					SharedState.eventLog.WriteEntry(SharedState.glob.GetCultureString("TimeSync.SyncronizeClock.Msg01") + " (" + strServerName + ").",EventLogEntryType.Information);
-					//Creamos el canal de comunicaci칩n a los servidores.
+					//Creamos el canal de comunicación a los servidores.
 					reader=new StreamReader(new TcpClient(strServerName,13).GetStream());
 					//Recuperamos el DateTime del sistema en formato UTC
                               SharedState.dteSystemTimeBeforeUpdate = DateTime.UtcNow;
@@ -246,7 +246,7 @@ namespace dralaLio
 						reader.Close();
 					}
 					catch{}
-					//Si llega al maximo de tama침o
+					//Si llega al maximo de tamaño
 					if(ex.ToString().IndexOf("The event log file is full")>-1)
 					{
 						SharedState.TimeSettings.WriteSetting("NextSyncTime","(" + SharedState.glob.GetCultureString("TimeSync.SyncronizeClock.Error07") + ")");
@@ -338,7 +338,7 @@ namespace dralaLio
 				Random rnd = new Random();
 				int intRnd = rnd.Next(1,intServerCount + 1);
 				string strRnd = Convert.ToString(intRnd);
-				//Chequeamos el tama침o del string para mantener [01]
+				//Chequeamos el tamaño del string para mantener [01]
 				while(strRnd.Length!=2)
 				{
 					//Agregamos un cero a la izquierda

@@ -657,7 +657,7 @@ namespace quameTor
         }
         
         /// <summary>
-        /// Save the time adjustment frequency to the galsalia.exe.config file. Hours = ex. 24 = each day
+        /// Save the time adjustment frequency to the dorvedorTime.exe.config file. Hours = ex. 24 = each day
         /// </summary>
         private void butSave_Click(object sender, System.EventArgs e)
         {
