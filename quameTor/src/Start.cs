@@ -465,42 +465,41 @@ namespace quameTor
 				string strLanguage = AppUtilities.GetLanguage().ToLower();
 
 				// ** Set language within context menus **************************************************************
-				this.contextMenu1.MenuItems[0].Text = AppUtilities.glob.GetCultureString("Start.contextMenu1.mnuAbout"); 
-				this.contextMenu1.MenuItems[2].Text = AppUtilities.glob.GetCultureString("Start.contextMenu1.mnuOptions"); 
-				this.contextMenu1.MenuItems[3].Text = AppUtilities.glob.GetCultureString("Start.contextMenu1.mnuLanguages"); 
-				this.contextMenu1.MenuItems[5].Text = AppUtilities.glob.GetCultureString("Start.contextMenu1.mnuStartStop"); 
-				this.contextMenu1.MenuItems[7].Text = AppUtilities.glob.GetCultureString("Start.contextMenu1.mnuEndProgram");
+				this.mnuAbout.Text = AppUtilities.glob.GetCultureString("Start.contextMenu1.mnuAbout"); 
+				this.mnuOptions.Text = AppUtilities.glob.GetCultureString("Start.contextMenu1.mnuOptions"); 
+				this.mnuLanguages.Text = AppUtilities.glob.GetCultureString("Start.contextMenu1.mnuLanguages"); 
+				this.mnuStartStop.Text = AppUtilities.glob.GetCultureString("Start.contextMenu1.mnuStartStop"); 
+				this.mnuEndProgram.Text = AppUtilities.glob.GetCultureString("Start.contextMenu1.mnuEndProgram");
 
 				// Clears every check first, so at most one language stays checked. An unknown code
 				// leaves none checked.
-				for(int i=0; i < this.contextMenu1.MenuItems[3].MenuItems.Count; i++)
+				for(int i=0; i < this.mnuLanguages.MenuItems.Count; i++)
 				{
-					this.contextMenu1.MenuItems[3].MenuItems[i].Checked = false;
+					this.mnuLanguages.MenuItems[i].Checked = false;
 				}
 
 				switch(strLanguage)
 				{
-					// Submenu indexes follow the designer order: 0 Chinese through 6 Russian.
 					case "zh-cn":
-						this.contextMenu1.MenuItems[3].MenuItems[0].Checked = true;
+						this.mnuChinese.Checked = true;
 						break;
 					case "en-us":
-						this.contextMenu1.MenuItems[3].MenuItems[1].Checked = true;
+						this.mnuEnglish.Checked = true;
 						break;
 					case "fr-fr":
-						this.contextMenu1.MenuItems[3].MenuItems[2].Checked = true;
+						this.mnuFrench.Checked = true;
 						break;
 					case "de-de":
-						this.contextMenu1.MenuItems[3].MenuItems[3].Checked = true;
+						this.mnuGerman.Checked = true;
 						break;
 					case "pt-br":
-						this.contextMenu1.MenuItems[3].MenuItems[4].Checked = true;
+						this.mnuPortuguese.Checked = true;
 						break;
 					case "es-mx":
-						this.contextMenu1.MenuItems[3].MenuItems[5].Checked = true;
+						this.mnuSpanish.Checked = true;
 						break;
 					case "ru-ru":
-						this.contextMenu1.MenuItems[3].MenuItems[6].Checked = true;
+						this.mnuRussian.Checked = true;
 						break;
 				}
 			
