@@ -9,7 +9,7 @@ using Galsalia.Configuration;
 namespace tests
 {
 	/// <summary>
-	/// Starts the stand-ins from stubs/ that a job needs and points the settings in the tests'
+	/// Starts the stand-ins from stubs/ that a test needs and points the settings in the tests'
 	/// folder at them.
 	/// </summary>
 	internal static class StandIns
