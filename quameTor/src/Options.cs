@@ -534,7 +534,7 @@ namespace quameTor
             {
                 // Only a missing Update.exe (error 2, file not found) with live update enabled is
                 // reported; every other failure to start it is ignored.
-                if (ex is System.ComponentModel.Win32Exception && ((System.ComponentModel.Win32Exception)ex).NativeErrorCode == 2 &&
+                if (ex is System.ComponentModel.Win32Exception exWin32 && exWin32.NativeErrorCode == 2 &&
                     AppUtilities.boolLiveUpdateEnabled == true)
                 {
                     AppUtilities.DisplayError(AppUtilities.glob.GetCultureString("RunLiveUpdate.Error"));
